@@ -7,8 +7,6 @@ Opens a pseudo-terminal, links its slave at --port, registers the port in $SERIA
 import argparse
 import os
 import pty
-import signal
-import sys
 import tty
 
 parser = argparse.ArgumentParser(description=__doc__)
@@ -22,10 +20,7 @@ args = parser.parse_args()
 
 master, slave = pty.openpty()
 tty.setraw(slave)
-if os.path.lexists(args.port):
-    os.remove(args.port)
 os.symlink(os.ttyname(slave), args.port)
-signal.signal(signal.SIGTERM, lambda *_: sys.exit(0))
 with open(os.environ['SERIAL_PORTS_FILE'], 'a') as ports:
     ports.write('%s\tUSB\\VID_0B5B&%s\\%s\n' % (args.port, args.pid, args.serial))
 
@@ -57,13 +52,10 @@ def answer(command):
     return 'ERROR'
 
 
-try:
-    pending = b''
-    while True:
-        pending += os.read(master, 1024)
-        while b'\n' in pending:
-            line, pending = pending.split(b'\n', 1)
-            reply = answer(line.decode('ascii', 'replace').strip())
-            os.write(master, (reply + '\n').encode('ascii'))
-finally:
-    os.remove(args.port)
+pending = b''
+while True:
+    pending += os.read(master, 1024)
+    while b'\n' in pending:
+        line, pending = pending.split(b'\n', 1)
+        reply = answer(line.decode('ascii', 'replace').strip())
+        os.write(master, (reply + '\n').encode('ascii'))

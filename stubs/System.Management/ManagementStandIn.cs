@@ -60,7 +60,7 @@ namespace System.Management
         {
             ManagementObjectCollection instances = new ManagementObjectCollection();
             string file = Environment.GetEnvironmentVariable("SERIAL_PORTS_FILE");
-            if (path != "Win32_SerialPort" || string.IsNullOrEmpty(file) || !File.Exists(file))
+            if (path != "Win32_SerialPort" || !File.Exists(file))
                 return instances;
 
             foreach (string line in File.ReadAllLines(file))
