@@ -850,7 +850,8 @@ namespace SensorDriverDemo
                 FSensor = null;
 
                 FSensor = new PowerSensor18(ComPorts[index]);
-                FSensor.SerialConnectionOpen(1);
+                if (!FSensor.SerialConnectionOpen(1))
+                    return false;
 
                 // An "ERROR" reset reply throws out of this method to OpenDeviceButton_Click,
                 // which has no catch around the call.
@@ -861,13 +862,13 @@ namespace SensorDriverDemo
                 if (IsADeviceConnected)
                     sensorList.Add(FSensor);
 
-                // START and the identity query run on the open link, as in the scan. The IDN reply
-                // is read only to keep it out of the next command's reply.
+                // START and the identity query run on the open link, as in the scan. A failed
+                // identity read has closed the link, so the open fails.
                 FSensor.SendStart();
                 cResponse = FSensor.ReadIDN();
                 // The port stays open after a true return. Later button handlers talk through
                 // FSensor until Close Device or a new scan closes it.
-                return true;
+                return cResponse != "error";
             }
             else if (filteredComPortList[ComPorts[index]] == "PID_750C")
             {
@@ -875,7 +876,8 @@ namespace SensorDriverDemo
                 FSensor = null;
 
                 FSensor = new PowerSensor18(ComPorts[index]);
-                FSensor.SerialConnectionOpen(1);
+                if (!FSensor.SerialConnectionOpen(1))
+                    return false;
 
                 if (FSensor.SendReset() == "ERROR")
                     throw new Exception();
@@ -886,7 +888,7 @@ namespace SensorDriverDemo
 
                 FSensor.SendStart();
                 cResponse = FSensor.ReadIDN();
-                return true;
+                return cResponse != "error";
             }
 
             else if (filteredComPortList[ComPorts[index]] == "PID_FFCB")
@@ -895,7 +897,8 @@ namespace SensorDriverDemo
                 FSensor = null;
 
                 FSensor = new PowerSensor18(ComPorts[index]);
-                FSensor.SerialConnectionOpen(1);
+                if (!FSensor.SerialConnectionOpen(1))
+                    return false;
 
                 if (FSensor.SendReset() == "ERROR")
                     throw new Exception();
@@ -906,7 +909,7 @@ namespace SensorDriverDemo
 
                 FSensor.SendStart();
                 cResponse = FSensor.ReadIDN();
-                return true;
+                return cResponse != "error";
 
             }
             else if (filteredComPortList[ComPorts[index]] == "PID_FFCE")
@@ -915,7 +918,8 @@ namespace SensorDriverDemo
                 FSensor = null;
 
                 FSensor = new PowerSensor18(ComPorts[index]);
-                FSensor.SerialConnectionOpen(1);
+                if (!FSensor.SerialConnectionOpen(1))
+                    return false;
 
                 if (FSensor.SendReset() == "ERROR")
                     throw new Exception();
@@ -926,7 +930,7 @@ namespace SensorDriverDemo
 
                 FSensor.SendStart();
                 cResponse = FSensor.ReadIDN();
-                return true;
+                return cResponse != "error";
             }
 
             else if (filteredComPortList[ComPorts[index]] == "PID_FFCF")
@@ -935,7 +939,8 @@ namespace SensorDriverDemo
                 FSensor = null;
 
                 FSensor = new PowerSensor18(ComPorts[index]);
-                FSensor.SerialConnectionOpen(1);
+                if (!FSensor.SerialConnectionOpen(1))
+                    return false;
 
                 if (FSensor.SendReset() == "ERROR")
                     throw new Exception();
@@ -946,7 +951,7 @@ namespace SensorDriverDemo
 
                 FSensor.SendStart();
                 cResponse = FSensor.ReadIDN();
-                return true;
+                return cResponse != "error";
             }
 
             else if (filteredComPortList[ComPorts[index]] == "PID_FFC9")
@@ -955,7 +960,8 @@ namespace SensorDriverDemo
                 FSensor = null;
 
                 FSensor = new PowerSensor18(ComPorts[index]);
-                FSensor.SerialConnectionOpen(1);
+                if (!FSensor.SerialConnectionOpen(1))
+                    return false;
 
                 if (FSensor.SendReset() == "ERROR")
                     throw new Exception();
@@ -966,7 +972,7 @@ namespace SensorDriverDemo
 
                 FSensor.SendStart();
                 cResponse = FSensor.ReadIDN();
-                return true;
+                return cResponse != "error";
             }
 
             else if (filteredComPortList[ComPorts[index]] == "PID_FFCC")
@@ -975,7 +981,8 @@ namespace SensorDriverDemo
                 FSensor = null;
 
                 FSensor = new PowerSensor18(ComPorts[index]);
-                FSensor.SerialConnectionOpen(1);
+                if (!FSensor.SerialConnectionOpen(1))
+                    return false;
 
                 if (FSensor.SendReset() == "ERROR")
                     throw new Exception();
@@ -986,7 +993,7 @@ namespace SensorDriverDemo
 
                 FSensor.SendStart();
                 cResponse = FSensor.ReadIDN();
-                return true;
+                return cResponse != "error";
             }
             else if (filteredComPortList[ComPorts[index]] == "PID_FF80")
             {
@@ -994,7 +1001,8 @@ namespace SensorDriverDemo
                 FSensor = null;
 
                 FSensor = new PowerSensor18(ComPorts[index]);
-                FSensor.SerialConnectionOpen(1);
+                if (!FSensor.SerialConnectionOpen(1))
+                    return false;
 
                 if (FSensor.SendReset() == "ERROR")
                     throw new Exception();
@@ -1005,7 +1013,7 @@ namespace SensorDriverDemo
 
                 FSensor.SendStart();
                 cResponse = FSensor.ReadIDN();
-                return true;
+                return cResponse != "error";
             }
             else
                 return false;
@@ -1056,7 +1064,12 @@ namespace SensorDriverDemo
                     }
 
                     else
+                    {
+                        // The earlier link is closed already, so no sensor stays open.
                         StatusTextBox.Text = "Error";
+                        SerialoverUSBinUse = false;
+                        DeviceOpened = false;
+                    }
 
 
 
@@ -1150,6 +1163,8 @@ namespace SensorDriverDemo
                 // OK is returned only when the prompt's text box was non-empty. An empty box gives
                 // Abort, which is handled by the else branch.
                 System.Windows.Forms.DialogResult dlgresult = fp.ShowDialog();
+                // Frequency is kept in a field, so it can still be read once the prompt is disposed.
+                fp.Dispose();
                 if (dlgresult == System.Windows.Forms.DialogResult.OK)
                 {
                     freq = fp.Frequency;
@@ -1204,11 +1219,13 @@ namespace SensorDriverDemo
         {
             // Only a serial-over-USB link needs closing. The flags below are reset either way.
             if (SerialoverUSBinUse)
+            {
                 FSensor.SerialConnectionClose();
+                StatusTextBox.Text = "closed";
+            }
             else
                 StatusTextBox.Text = "No devices to close";
 
-            StatusTextBox.Text = "closed";
             SerialoverUSBinUse = false;
             DeviceOpened = false;
         }
@@ -1282,6 +1299,7 @@ namespace SensorDriverDemo
             // The About box is modal and owned by this form.
             About about = new About();
             about.ShowDialog(this);
+            about.Dispose();
         }
 
         #region Windows Form Designer generated code
@@ -2356,6 +2374,7 @@ namespace SensorDriverDemo
                     try
                     {
                         commControl.Close();
+                        ok = true;
                     }
                     catch
                     {
@@ -2375,9 +2394,8 @@ namespace SensorDriverDemo
                     IsAlive = false;
                 }
 
-                // ok is set only by the retry in CloseSerialOnExit. After a direct close that
-                // succeeds, this returns whatever ok held before, which is false on a new
-                // instance.
+                // ok is set by a direct close that succeeds, or else by the retry in
+                // CloseSerialOnExit.
                 return ok;
             }
 

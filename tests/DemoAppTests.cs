@@ -119,7 +119,7 @@ namespace SensorDriverDemo.Tests
         [Fact]
         public void OpenDeviceThenCommandsLogTheSensorsAnswers()
         {
-            using (new Sensors(Sensor1, Sensor2))
+            using (Sensors sensors = new Sensors(Sensor1, Sensor2))
             {
                 DemoApp app = Open(1);
                 Click(app, "button1_Click");
@@ -129,6 +129,14 @@ namespace SensorDriverDemo.Tests
                 Assert.Equal("SENT  => IDN\r\nRECVD => Stand-in,PS18,1002,M1002,1.0\r\n" +
                     "SENT  => PWR\r\nRECVD => 3.25\r\n" +
                     "SENT  => FREQ?\r\nRECVD => 1\r\n", Log(app));
+
+                // A sensor whose port is gone by the time it is opened is not shown as open.
+                File.Delete(sensors.Port(0));
+                Field<ListBox>(app, "DeviceListBox").SelectedIndex = 0;
+                Click(app, "OpenDeviceButton_Click");
+                Assert.Equal("Error", Status(app));
+                Click(app, "button1_Click");
+                Assert.Equal("Sensor not opened", Status(app));
             }
         }
 
