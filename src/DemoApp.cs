@@ -777,7 +777,7 @@ namespace SensorDriverDemo
         {
             // The scan resets every list, counter and flag first, because CheckForNewSensors only
             // ever appends.
-            readTextBpx.Text = string.Empty;
+            readTextBox.Text = string.Empty;
             DeviceOpened = false;
             StatusTextBox.Text = "Finding Sensor . . .";
 
@@ -1128,8 +1128,8 @@ namespace SensorDriverDemo
                 // The reply is read straight after the command. If it does not arrive within the
                 // read timeout, the log shows "TIMED_OUT".
                 FSensor.SendCommand("PWR?");
-                readTextBpx.AppendText(makeSentLogString("PWR"));
-                readTextBpx.AppendText(makeRecvdLogString(FSensor.ReceiveReply()));
+                readTextBox.AppendText(makeSentLogString("PWR"));
+                readTextBox.AppendText(makeRecvdLogString(FSensor.ReceiveReply()));
             }
         }
 
@@ -1172,22 +1172,22 @@ namespace SensorDriverDemo
                     // is accepted as 2.5 GHz.
                     if (!double.TryParse(freq, out dblFreqGHz))
                     {
-                        readTextBpx.AppendText("Invalid frequency entered. FREQ command not sent.\r\n");
+                        readTextBox.AppendText("Invalid frequency entered. FREQ command not sent.\r\n");
                         return;
                     }
                 }
                 else
                 {               //No frequency was entered, inform and return
-                    readTextBpx.AppendText("No frequency entered. FREQ command not sent.\r\n");
+                    readTextBox.AppendText("No frequency entered. FREQ command not sent.\r\n");
                     return;
                 }
 
                 // The logged value is formatted in the current culture, while SetFrequency always
                 // sends a "." decimal separator.
-                readTextBpx.AppendText(makeSentLogString("FREQ " + dblFreqGHz));
+                readTextBox.AppendText(makeSentLogString("FREQ " + dblFreqGHz));
                 // SetFrequency writes the FREQ line and reads the reply itself, so SendCommand is
                 // not called here.
-                readTextBpx.AppendText(makeRecvdLogString(FSensor.SetFrequency(dblFreqGHz)));
+                readTextBox.AppendText(makeRecvdLogString(FSensor.SetFrequency(dblFreqGHz)));
             }
         }
 
@@ -1205,8 +1205,8 @@ namespace SensorDriverDemo
             else if (SerialoverUSBinUse)
             {
                 FSensor.SendCommand("FREQ?");
-                readTextBpx.AppendText(makeSentLogString("FREQ?"));
-                readTextBpx.AppendText(makeRecvdLogString(FSensor.ReceiveReply()));
+                readTextBox.AppendText(makeSentLogString("FREQ?"));
+                readTextBox.AppendText(makeRecvdLogString(FSensor.ReceiveReply()));
             }
         }
 
@@ -1237,7 +1237,7 @@ namespace SensorDriverDemo
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void clearButton_Click(object sender, EventArgs e)
         {
-            readTextBpx.Text = string.Empty;
+            readTextBox.Text = string.Empty;
         }
 
         /// <summary>
@@ -1250,11 +1250,11 @@ namespace SensorDriverDemo
         }
 
         /// <summary>
-        /// Handles the Click event of the button1 control.
+        /// Handles the Click event of the GetIDN control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
-        private void button1_Click(object sender, EventArgs e)
+        private void GetIDN_Click(object sender, EventArgs e)
         {
             if (DeviceOpened == false)
             {
@@ -1264,18 +1264,18 @@ namespace SensorDriverDemo
             {
                 // The log line shows "IDN" while the command sent is "IDN?".
                 FSensor.SendCommand("IDN?");
-                readTextBpx.AppendText(makeSentLogString("IDN"));
-                readTextBpx.AppendText(makeRecvdLogString(FSensor.ReceiveReply()));
+                readTextBox.AppendText(makeSentLogString("IDN"));
+                readTextBox.AppendText(makeRecvdLogString(FSensor.ReceiveReply()));
             }
         }
 
 
         /// <summary>
-        /// Handles the Load event of the Form1 control.
+        /// Handles the Load event of the DemoApp control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
-        private void Form1_Load(object sender, EventArgs e)
+        private void DemoApp_Load(object sender, EventArgs e)
         {
         }
 
@@ -1290,11 +1290,11 @@ namespace SensorDriverDemo
         }
 
         /// <summary>
-        /// Handles the Click event of the aboutToolStripMenuItem_Click_1 control.
+        /// Handles the Click event of the aboutToolStripMenuItem control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
-        private void aboutToolStripMenuItem_Click_1(object sender, EventArgs e)
+        private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // The About box is modal and owned by this form.
             About about = new About();
@@ -1308,7 +1308,7 @@ namespace SensorDriverDemo
         private System.Windows.Forms.Button clearButton;
         private System.Windows.Forms.Label ErrorLabel;
         private System.Windows.Forms.Label stringToReadLabel;
-        private System.Windows.Forms.TextBox readTextBpx;
+        private System.Windows.Forms.TextBox readTextBox;
         private System.Windows.Forms.Button SetFrequency;
         private System.Windows.Forms.Button GetFrequency;
         private System.Windows.Forms.Button GetPower;
@@ -1318,7 +1318,7 @@ namespace SensorDriverDemo
         private System.Windows.Forms.Button FindDevices;
         private System.Windows.Forms.ListBox DeviceListBox;
         private System.Windows.Forms.ListBox Devices;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button GetIDN;
         private System.Windows.Forms.RichTextBox richTextBox1;
         private System.Windows.Forms.MenuStrip menuStrip1;
         private System.Windows.Forms.ToolStripMenuItem aboutToolStripMenuItem;
@@ -1352,7 +1352,7 @@ namespace SensorDriverDemo
             this.clearButton = new System.Windows.Forms.Button();
             this.ErrorLabel = new System.Windows.Forms.Label();
             this.stringToReadLabel = new System.Windows.Forms.Label();
-            this.readTextBpx = new System.Windows.Forms.TextBox();
+            this.readTextBox = new System.Windows.Forms.TextBox();
             this.SetFrequency = new System.Windows.Forms.Button();
             this.GetFrequency = new System.Windows.Forms.Button();
             this.GetPower = new System.Windows.Forms.Button();
@@ -1362,7 +1362,7 @@ namespace SensorDriverDemo
             this.FindDevices = new System.Windows.Forms.Button();
             this.DeviceListBox = new System.Windows.Forms.ListBox();
             this.Devices = new System.Windows.Forms.ListBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.GetIDN = new System.Windows.Forms.Button();
             this.richTextBox1 = new System.Windows.Forms.RichTextBox();
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -1412,18 +1412,18 @@ namespace SensorDriverDemo
             this.stringToReadLabel.TabIndex = 41;
             this.stringToReadLabel.Text = "communication Log:";
             // 
-            // readTextBpx
+            // readTextBox
             // 
-            this.readTextBpx.Font = new System.Drawing.Font("Courier New", 9.75F);
-            this.readTextBpx.Location = new System.Drawing.Point(7, 236);
-            this.readTextBpx.MinimumSize = new System.Drawing.Size(100, 100);
-            this.readTextBpx.Multiline = true;
-            this.readTextBpx.Name = "readTextBpx";
-            this.readTextBpx.ReadOnly = true;
-            this.readTextBpx.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
-            this.readTextBpx.Size = new System.Drawing.Size(484, 138);
-            this.readTextBpx.TabIndex = 38;
-            this.readTextBpx.TabStop = false;
+            this.readTextBox.Font = new System.Drawing.Font("Courier New", 9.75F);
+            this.readTextBox.Location = new System.Drawing.Point(7, 236);
+            this.readTextBox.MinimumSize = new System.Drawing.Size(100, 100);
+            this.readTextBox.Multiline = true;
+            this.readTextBox.Name = "readTextBox";
+            this.readTextBox.ReadOnly = true;
+            this.readTextBox.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.readTextBox.Size = new System.Drawing.Size(484, 138);
+            this.readTextBox.TabIndex = 38;
+            this.readTextBox.TabStop = false;
             // 
             // SetFrequency
             // 
@@ -1537,18 +1537,18 @@ namespace SensorDriverDemo
             this.Devices.Size = new System.Drawing.Size(120, 84);
             this.Devices.TabIndex = 0;
             // 
-            // button1
+            // GetIDN
             // 
-            this.button1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.button1.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-            this.button1.Location = new System.Drawing.Point(6, 112);
-            this.button1.Margin = new System.Windows.Forms.Padding(4);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(117, 35);
-            this.button1.TabIndex = 3;
-            this.button1.Text = "Get IDN";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.GetIDN.Font = new System.Drawing.Font("Microsoft Sans Serif", 8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.GetIDN.ImeMode = System.Windows.Forms.ImeMode.NoControl;
+            this.GetIDN.Location = new System.Drawing.Point(6, 112);
+            this.GetIDN.Margin = new System.Windows.Forms.Padding(4);
+            this.GetIDN.Name = "GetIDN";
+            this.GetIDN.Size = new System.Drawing.Size(117, 35);
+            this.GetIDN.TabIndex = 3;
+            this.GetIDN.Text = "Get IDN";
+            this.GetIDN.UseVisualStyleBackColor = true;
+            this.GetIDN.Click += new System.EventHandler(this.GetIDN_Click);
             // 
             // richTextBox1
             // 
@@ -1577,7 +1577,7 @@ namespace SensorDriverDemo
             this.aboutToolStripMenuItem.Name = "aboutToolStripMenuItem";
             this.aboutToolStripMenuItem.Size = new System.Drawing.Size(62, 24);
             this.aboutToolStripMenuItem.Text = "About";
-            this.aboutToolStripMenuItem.Click += new System.EventHandler(this.aboutToolStripMenuItem_Click_1);
+            this.aboutToolStripMenuItem.Click += new System.EventHandler(this.aboutToolStripMenuItem_Click);
             // 
             // DemoApp
             // 
@@ -1585,12 +1585,12 @@ namespace SensorDriverDemo
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(780, 432);
             this.Controls.Add(this.richTextBox1);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.GetIDN);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.clearButton);
             this.Controls.Add(this.ErrorLabel);
             this.Controls.Add(this.stringToReadLabel);
-            this.Controls.Add(this.readTextBpx);
+            this.Controls.Add(this.readTextBox);
             this.Controls.Add(this.SetFrequency);
             this.Controls.Add(this.GetFrequency);
             this.Controls.Add(this.GetPower);
@@ -1605,7 +1605,7 @@ namespace SensorDriverDemo
             this.MinimizeBox = false;
             this.Name = "DemoApp";
             this.Text = "MA24100A Demo Application - Serial";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.DemoApp_Load);
             this.menuStrip1.ResumeLayout(false);
             this.menuStrip1.PerformLayout();
             this.ResumeLayout(false);

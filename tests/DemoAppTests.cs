@@ -43,7 +43,7 @@ namespace SensorDriverDemo.Tests
 
         static string Log(DemoApp app)
         {
-            return Field<TextBox>(app, "readTextBpx").Text;
+            return Field<TextBox>(app, "readTextBox").Text;
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace SensorDriverDemo.Tests
             using (Sensors sensors = new Sensors(Sensor1, Sensor2))
             {
                 DemoApp app = Open(1);
-                Click(app, "button1_Click");
+                Click(app, "GetIDN_Click");
                 Click(app, "btnReadPower_Click");
                 Click(app, "GetFrequency_Click");
 
@@ -135,7 +135,7 @@ namespace SensorDriverDemo.Tests
                 Field<ListBox>(app, "DeviceListBox").SelectedIndex = 0;
                 Click(app, "OpenDeviceButton_Click");
                 Assert.Equal("Error", Status(app));
-                Click(app, "button1_Click");
+                Click(app, "GetIDN_Click");
                 Assert.Equal("Sensor not opened", Status(app));
             }
         }
@@ -171,7 +171,7 @@ namespace SensorDriverDemo.Tests
         public void ClearLogEmptiesTheLog()
         {
             DemoApp app = new DemoApp();
-            Field<TextBox>(app, "readTextBpx").Text = "SENT  => PWR\r\n";
+            Field<TextBox>(app, "readTextBox").Text = "SENT  => PWR\r\n";
             Click(app, "clearButton_Click");
             Assert.Equal(string.Empty, Log(app));
         }
@@ -186,7 +186,7 @@ namespace SensorDriverDemo.Tests
                 shown = string.Join("\n", about.Controls.OfType<Label>().Select(label => label.Text));
                 about.AcceptButton.PerformClick();
             });
-            Click(app, "aboutToolStripMenuItem_Click_1");
+            Click(app, "aboutToolStripMenuItem_Click");
 
             Assert.Contains(app.Text, shown);
             Assert.Contains(DemoApp.SoftwareVersion, shown);
@@ -201,7 +201,7 @@ namespace SensorDriverDemo.Tests
             Click(app, "OpenDeviceButton_Click");
             Assert.Equal("No sensor to open", Status(app));
 
-            foreach (string handler in new[] { "button1_Click", "btnReadPower_Click", "btnSetFreq_Click", "GetFrequency_Click" })
+            foreach (string handler in new[] { "GetIDN_Click", "btnReadPower_Click", "btnSetFreq_Click", "GetFrequency_Click" })
             {
                 Field<TextBox>(app, "StatusTextBox").Text = string.Empty;
                 Click(app, handler);
