@@ -2211,7 +2211,7 @@ namespace SensorDriverDemo
             /// <summary>
             /// power lock resource synchronizer
             /// </summary>
-            public object strPowerLock = new object();
+            public object powerLock = new object();
 
 
             /// <summary>
@@ -2302,9 +2302,9 @@ namespace SensorDriverDemo
             {
                 // Dispose clears the lock object and the comm control. After this the instance
                 // cannot be used again.
-                if (strPowerLock != null)
+                if (powerLock != null)
                 {
-                    strPowerLock = null;
+                    powerLock = null;
                 }
                 if (commControl != null)
                 {
