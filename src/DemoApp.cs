@@ -493,33 +493,30 @@ namespace SensorDriverDemo
                     if (filteredComPortList[key] == "PID_738C")
                     {
 
-                        string sensorName = filteredComPortList[key];
-                        PowerSensor18 FSensor = null;
-
                         // create a new sensor object
-                        FSensor = new PowerSensor18(key);
+                        PowerSensor18 sensor = new PowerSensor18(key);
                         // One open attempt only. If it fails, the sensor's comm control is set to
                         // null and the calls that follow fall into their own catch blocks.
-                        FSensor.SerialConnectionOpen(1);
+                        sensor.SerialConnectionOpen(1);
 
                         // An "ERROR" reply to the reset throws. That leaves the whole foreach, so
                         // later ports in the list are not probed in this scan.
-                        if (FSensor.SendReset() == "ERROR")
+                        if (sensor.SendReset() == "ERROR")
                             throw new Exception();
 
                         // Add the sensor to our list of serial sensors
                         if (IsADeviceConnected)
-                            sensorList.Add(FSensor);
+                            sensorList.Add(sensor);
 
                         // START follows the reset and comes before the identity query. The reply
                         // is read and discarded so it is not taken as the IDN answer.
-                        FSensor.SendStart();
+                        sensor.SendStart();
 
-                        string cResponse = FSensor.ReadIDN();
+                        string cResponse = sensor.ReadIDN();
 
                         // The port is closed after probing so OpenSerialOverUSBdevices can open it
                         // again with a new sensor object.
-                        FSensor.SerialConnectionClose();
+                        sensor.SerialConnectionClose();
 
                         // DetectedSensors[i] and ComPorts[i] are added together, so the same index
                         // always refers to the same sensor. The "error" string from a failed
@@ -533,25 +530,22 @@ namespace SensorDriverDemo
 
                     else if (filteredComPortList[key] == "PID_750C")
                     {
-                        string sensorName = filteredComPortList[key];
-                        PowerSensor18 FSensor = null;
-
                         // create a new sensor object
-                        FSensor = new PowerSensor18(key);
-                        FSensor.SerialConnectionOpen(1);
+                        PowerSensor18 sensor = new PowerSensor18(key);
+                        sensor.SerialConnectionOpen(1);
 
-                        if (FSensor.SendReset() == "ERROR")
+                        if (sensor.SendReset() == "ERROR")
                             throw new Exception();
 
                         // Add the sensor to our list of serial sensors
                         if (IsADeviceConnected)
-                            sensorList.Add(FSensor);
+                            sensorList.Add(sensor);
 
-                        FSensor.SendStart();
+                        sensor.SendStart();
 
-                        string cResponse = FSensor.ReadIDN();
+                        string cResponse = sensor.ReadIDN();
 
-                        FSensor.SerialConnectionClose();
+                        sensor.SerialConnectionClose();
 
                         DetectedSensors.Add(cResponse);
 
@@ -563,25 +557,22 @@ namespace SensorDriverDemo
 
                     else if (filteredComPortList[key] == "PID_FFCB")
                     {
-                        string sensorName = filteredComPortList[key];
-                        PowerSensor18 FSensor = null;
-
                         // create a new sensor object
-                        FSensor = new PowerSensor18(key);
-                        FSensor.SerialConnectionOpen(1);
+                        PowerSensor18 sensor = new PowerSensor18(key);
+                        sensor.SerialConnectionOpen(1);
 
-                        if (FSensor.SendReset() == "ERROR")
+                        if (sensor.SendReset() == "ERROR")
                             throw new Exception();
 
                         // Add the sensor to our list of serial sensors
                         if (IsADeviceConnected)
-                            sensorList.Add(FSensor);
+                            sensorList.Add(sensor);
 
-                        FSensor.SendStart();
+                        sensor.SendStart();
 
-                        string cResponse = FSensor.ReadIDN();
+                        string cResponse = sensor.ReadIDN();
 
-                        FSensor.SerialConnectionClose();
+                        sensor.SerialConnectionClose();
 
                         DetectedSensors.Add(cResponse);
 
@@ -593,25 +584,22 @@ namespace SensorDriverDemo
 
                     else if (filteredComPortList[key] == "PID_FFCE")
                     {
-                        string sensorName = filteredComPortList[key];
-                        PowerSensor18 FSensor = null;
-
                         // create a new sensor object
-                        FSensor = new PowerSensor18(key);
-                        FSensor.SerialConnectionOpen(1);
+                        PowerSensor18 sensor = new PowerSensor18(key);
+                        sensor.SerialConnectionOpen(1);
 
-                        if (FSensor.SendReset() == "ERROR")
+                        if (sensor.SendReset() == "ERROR")
                             throw new Exception();
 
                         // Add the sensor to our list of serial sensors
                         if (IsADeviceConnected)
-                            sensorList.Add(FSensor);
+                            sensorList.Add(sensor);
 
-                        FSensor.SendStart();
+                        sensor.SendStart();
 
-                        string cResponse = FSensor.ReadIDN();
+                        string cResponse = sensor.ReadIDN();
 
-                        FSensor.SerialConnectionClose();
+                        sensor.SerialConnectionClose();
 
                         DetectedSensors.Add(cResponse);
 
@@ -623,25 +611,22 @@ namespace SensorDriverDemo
 
                     else if (filteredComPortList[key] == "PID_FFCF")
                     {
-                        string sensorName = filteredComPortList[key];
-                        PowerSensor18 FSensor = null;
-
                         // create a new sensor object
-                        FSensor = new PowerSensor18(key);
-                        FSensor.SerialConnectionOpen(1);
+                        PowerSensor18 sensor = new PowerSensor18(key);
+                        sensor.SerialConnectionOpen(1);
 
-                        if (FSensor.SendReset() == "ERROR")
+                        if (sensor.SendReset() == "ERROR")
                             throw new Exception();
 
                         // Add the sensor to our list of serial sensors
                         if (IsADeviceConnected)
-                            sensorList.Add(FSensor);
+                            sensorList.Add(sensor);
 
-                        FSensor.SendStart();
+                        sensor.SendStart();
 
-                        string cResponse = FSensor.ReadIDN();
+                        string cResponse = sensor.ReadIDN();
 
-                        FSensor.SerialConnectionClose();
+                        sensor.SerialConnectionClose();
 
                         DetectedSensors.Add(cResponse);
 
@@ -653,25 +638,22 @@ namespace SensorDriverDemo
 
                     else if (filteredComPortList[key] == "PID_FFC9")
                     {
-                        string sensorName = filteredComPortList[key];
-                        PowerSensor18 FSensor = null;
-
                         // create a new sensor object
-                        FSensor = new PowerSensor18(key);
-                        FSensor.SerialConnectionOpen(1);
+                        PowerSensor18 sensor = new PowerSensor18(key);
+                        sensor.SerialConnectionOpen(1);
 
-                        if (FSensor.SendReset() == "ERROR")
+                        if (sensor.SendReset() == "ERROR")
                             throw new Exception();
 
                         // Add the sensor to our list of serial sensors
                         if (IsADeviceConnected)
-                            sensorList.Add(FSensor);
+                            sensorList.Add(sensor);
 
-                        FSensor.SendStart();
+                        sensor.SendStart();
 
-                        string cResponse = FSensor.ReadIDN();
+                        string cResponse = sensor.ReadIDN();
 
-                        FSensor.SerialConnectionClose();
+                        sensor.SerialConnectionClose();
 
                         DetectedSensors.Add(cResponse);
 
@@ -683,25 +665,22 @@ namespace SensorDriverDemo
 
                     else if (filteredComPortList[key] == "PID_FFCC")
                     {
-                        string sensorName = filteredComPortList[key];
-                        PowerSensor18 FSensor = null;
-
                         // create a new sensor object
-                        FSensor = new PowerSensor18(key);
-                        FSensor.SerialConnectionOpen(1);
+                        PowerSensor18 sensor = new PowerSensor18(key);
+                        sensor.SerialConnectionOpen(1);
 
-                        if (FSensor.SendReset() == "ERROR")
+                        if (sensor.SendReset() == "ERROR")
                             throw new Exception();
 
                         // Add the sensor to our list of serial sensors
                         if (IsADeviceConnected)
-                            sensorList.Add(FSensor);
+                            sensorList.Add(sensor);
 
-                        FSensor.SendStart();
+                        sensor.SendStart();
 
-                        string cResponse = FSensor.ReadIDN();
+                        string cResponse = sensor.ReadIDN();
 
-                        FSensor.SerialConnectionClose();
+                        sensor.SerialConnectionClose();
 
                         DetectedSensors.Add(cResponse);
 
@@ -713,25 +692,22 @@ namespace SensorDriverDemo
 
                     else if (filteredComPortList[key] == "PID_FF80")
                     {
-                        string sensorName = filteredComPortList[key];
-                        PowerSensor18 FSensor = null;
-
                         // create a new sensor object
-                        FSensor = new PowerSensor18(key);
-                        FSensor.SerialConnectionOpen(1);
+                        PowerSensor18 sensor = new PowerSensor18(key);
+                        sensor.SerialConnectionOpen(1);
 
-                        if (FSensor.SendReset() == "ERROR")
+                        if (sensor.SendReset() == "ERROR")
                             throw new Exception();
 
                         // Add the sensor to our list of serial sensors
                         if (IsADeviceConnected)
-                            sensorList.Add(FSensor);
+                            sensorList.Add(sensor);
 
-                        FSensor.SendStart();
+                        sensor.SendStart();
 
-                        string cResponse = FSensor.ReadIDN();
+                        string cResponse = sensor.ReadIDN();
 
-                        FSensor.SerialConnectionClose();
+                        sensor.SerialConnectionClose();
 
                         DetectedSensors.Add(cResponse);
 
