@@ -812,19 +812,13 @@ namespace SensorDriverDemo
         /// <returns>The value stating whether or not the serial over USB device connection is open</returns>
         private bool OpenSerialOverUSBdevices(int index)
         {
-            string sensorName;
-            string cResponse;
-
             // The index is the list box position. It maps to a port through ComPorts, which was
             // filled in the same order. The PID is then looked up by that port in
             // filteredComPortList.
             if (filteredComPortList[ComPorts[index]] == "PID_738C")
             {
-                sensorName = filteredComPortList[ComPorts[index]];
                 // FSensor is replaced on every open. The old instance's connection is closed by
                 // the caller before this runs.
-                FSensor = null;
-
                 FSensor = new PowerSensor18(ComPorts[index]);
                 if (!FSensor.SerialConnectionOpen(1))
                     return false;
@@ -841,16 +835,12 @@ namespace SensorDriverDemo
                 // START and the identity query run on the open link, as in the scan. A failed
                 // identity read has closed the link, so the open fails.
                 FSensor.SendStart();
-                cResponse = FSensor.ReadIDN();
                 // The port stays open after a true return. Later button handlers talk through
                 // FSensor until Close Device or a new scan closes it.
-                return cResponse != "error";
+                return FSensor.ReadIDN() != "error";
             }
             else if (filteredComPortList[ComPorts[index]] == "PID_750C")
             {
-                sensorName = filteredComPortList[ComPorts[index]];
-                FSensor = null;
-
                 FSensor = new PowerSensor18(ComPorts[index]);
                 if (!FSensor.SerialConnectionOpen(1))
                     return false;
@@ -863,15 +853,11 @@ namespace SensorDriverDemo
                     sensorList.Add(FSensor);
 
                 FSensor.SendStart();
-                cResponse = FSensor.ReadIDN();
-                return cResponse != "error";
+                return FSensor.ReadIDN() != "error";
             }
 
             else if (filteredComPortList[ComPorts[index]] == "PID_FFCB")
             {
-                sensorName = filteredComPortList[ComPorts[index]];
-                FSensor = null;
-
                 FSensor = new PowerSensor18(ComPorts[index]);
                 if (!FSensor.SerialConnectionOpen(1))
                     return false;
@@ -884,15 +870,11 @@ namespace SensorDriverDemo
                     sensorList.Add(FSensor);
 
                 FSensor.SendStart();
-                cResponse = FSensor.ReadIDN();
-                return cResponse != "error";
+                return FSensor.ReadIDN() != "error";
 
             }
             else if (filteredComPortList[ComPorts[index]] == "PID_FFCE")
             {
-                sensorName = filteredComPortList[ComPorts[index]];
-                FSensor = null;
-
                 FSensor = new PowerSensor18(ComPorts[index]);
                 if (!FSensor.SerialConnectionOpen(1))
                     return false;
@@ -905,15 +887,11 @@ namespace SensorDriverDemo
                     sensorList.Add(FSensor);
 
                 FSensor.SendStart();
-                cResponse = FSensor.ReadIDN();
-                return cResponse != "error";
+                return FSensor.ReadIDN() != "error";
             }
 
             else if (filteredComPortList[ComPorts[index]] == "PID_FFCF")
             {
-                sensorName = filteredComPortList[ComPorts[index]];
-                FSensor = null;
-
                 FSensor = new PowerSensor18(ComPorts[index]);
                 if (!FSensor.SerialConnectionOpen(1))
                     return false;
@@ -926,15 +904,11 @@ namespace SensorDriverDemo
                     sensorList.Add(FSensor);
 
                 FSensor.SendStart();
-                cResponse = FSensor.ReadIDN();
-                return cResponse != "error";
+                return FSensor.ReadIDN() != "error";
             }
 
             else if (filteredComPortList[ComPorts[index]] == "PID_FFC9")
             {
-                sensorName = filteredComPortList[ComPorts[index]];
-                FSensor = null;
-
                 FSensor = new PowerSensor18(ComPorts[index]);
                 if (!FSensor.SerialConnectionOpen(1))
                     return false;
@@ -947,15 +921,11 @@ namespace SensorDriverDemo
                     sensorList.Add(FSensor);
 
                 FSensor.SendStart();
-                cResponse = FSensor.ReadIDN();
-                return cResponse != "error";
+                return FSensor.ReadIDN() != "error";
             }
 
             else if (filteredComPortList[ComPorts[index]] == "PID_FFCC")
             {
-                sensorName = filteredComPortList[ComPorts[index]];
-                FSensor = null;
-
                 FSensor = new PowerSensor18(ComPorts[index]);
                 if (!FSensor.SerialConnectionOpen(1))
                     return false;
@@ -968,14 +938,10 @@ namespace SensorDriverDemo
                     sensorList.Add(FSensor);
 
                 FSensor.SendStart();
-                cResponse = FSensor.ReadIDN();
-                return cResponse != "error";
+                return FSensor.ReadIDN() != "error";
             }
             else if (filteredComPortList[ComPorts[index]] == "PID_FF80")
             {
-                sensorName = filteredComPortList[ComPorts[index]];
-                FSensor = null;
-
                 FSensor = new PowerSensor18(ComPorts[index]);
                 if (!FSensor.SerialConnectionOpen(1))
                     return false;
@@ -988,8 +954,7 @@ namespace SensorDriverDemo
                     sensorList.Add(FSensor);
 
                 FSensor.SendStart();
-                cResponse = FSensor.ReadIDN();
-                return cResponse != "error";
+                return FSensor.ReadIDN() != "error";
             }
             else
                 return false;
