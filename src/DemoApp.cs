@@ -365,20 +365,17 @@ namespace SensorDriverDemo
 
                 // Each WMI serial port is tested against every PID in the traits list, so the PID
                 // order decides nothing; only a match counts.
-                foreach (ManagementObject share in mcCollection)
+                foreach (ManagementObject port in mcCollection)
                 {
-                    string str = share["PNPDeviceID"].ToString();
-                    string[] sensorsPID = SENSOR_PID;
-                    for (int i = 0; i < sensorsPID.Length; i++)
+                    string pnpDeviceID = port["PNPDeviceID"].ToString();
+                    foreach (string singlePID in SENSOR_PID)
                     {
-                        string singlePID = sensorsPID[i];
-
                         // A port matches only when its PNP device ID contains the first VID entry
                         // and the current PID, both at an index above zero. Entries past index 0
                         // of the VID list play no part here.
-                        if (str.IndexOf(SENSOR_VID[0]) > 0 && str.IndexOf(singlePID) > 0)
+                        if (pnpDeviceID.IndexOf(SENSOR_VID[0]) > 0 && pnpDeviceID.IndexOf(singlePID) > 0)
                         {
-                            string deviceID = share["DeviceID"].ToString();
+                            string deviceID = port["DeviceID"].ToString();
                             // The map is keyed by the COM port name (e.g. "COM5") and holds the
                             // PID that matched. If two PIDs match the same port, Add throws on the
                             // duplicate key, the outer catch ends the scan, and only the ports
