@@ -735,8 +735,7 @@ namespace SensorDriverDemo
         public DemoApp()
         {
             // The parameterless constructor always uses RendalorTraits.
-            ITraits traits = new RendalorTraits();
-            InitializeMainForm(traits);
+            InitializeMainForm(new RendalorTraits());
             InitializeComponent();
         }
 
@@ -2408,7 +2407,6 @@ namespace SensorDriverDemo
             {
                 string[] strval;
                 string str;
-                string idnStr;
                 try
                 {
                     SendCommand("IDN?");
@@ -2424,8 +2422,7 @@ namespace SensorDriverDemo
                     serialNo = strval[2];
                     moduleSerialNo = strval[3];
                     firmwareVersionNo = strval[4];
-                    idnStr = modelNo + " , " + serialNo;
-                    return idnStr;
+                    return modelNo + " , " + serialNo;
                 }
                 catch
                 {
@@ -2444,7 +2441,6 @@ namespace SensorDriverDemo
             {
                 string tempdata;
                 string statusData;
-                string data;
 
                 try
                 {
@@ -2483,8 +2479,7 @@ namespace SensorDriverDemo
                     {
                         status = 0;
                     }
-                    data = tempdata.ToString();
-                    return data;
+                    return tempdata;
                 }
                 catch
                 {
@@ -2639,17 +2634,13 @@ namespace SensorDriverDemo
             /// <returns>formatted string</returns>
             public String MakeLogString(String command, string response)
             {
-                String s = String.Empty;
-
                 // make the strings appear more like strings in the serial log
                 command = command.Replace("\n", "\r\n");
                 // The log text box needs CR LF to break lines, so bare LF is widened first.
                 response = response.Replace("\n", "\r\n");
 
-                s = "SENT  => " + command +
+                return "SENT  => " + command +
                     "RECVD => " + response;
-
-                return s;
             }
 
         }

@@ -72,8 +72,7 @@ namespace SensorDriverDemo
         {
             // Each call builds a new array, so a caller that edits the result never changes what
             // later calls return.
-            String[] strRendalorVID = new String[] { "VID_0B5B" };
-            return strRendalorVID;
+            return new String[] { "VID_0B5B" };
         }
 
         /// <summary>
@@ -84,8 +83,7 @@ namespace SensorDriverDemo
         {
             // The PIDs are matched independently of the VID list; order carries no meaning, and a
             // new Rendalor sensor needs its PID added here.
-            String[] strRendalorPID = new String[] { "PID_FFCB", "PID_FFCE", "PID_FFCF", "PID_FFC9", "PID_FFCC", "PID_FF80", "PID_FF81" };
-            return strRendalorPID;
+            return new String[] { "PID_FFCB", "PID_FFCE", "PID_FFCF", "PID_FFC9", "PID_FFCC", "PID_FF80", "PID_FF81" };
         }
 
         /// <summary>
@@ -96,8 +94,7 @@ namespace SensorDriverDemo
         {
             // Model strings are not tied by position to the PIDs above, so adding a model does not
             // need a matching PID entry at the same index.
-            String[] strRendalorSensorModel = new String[] { "MA24118A", "MA24108A", "MA24126A", "MA24106A", "MA24104A", "MA24105A", "MA24240A" };
-            return strRendalorSensorModel;
+            return new String[] { "MA24118A", "MA24108A", "MA24126A", "MA24106A", "MA24104A", "MA24105A", "MA24240A" };
         }
     }
 }
